@@ -110,7 +110,7 @@ public sealed record ActivationTokenPayload
     }
 
     public required string DeviceHash { get; init; }
-    public int DeviceFingerprintVersion { get; init; } = DeviceFingerprintSnapshot.CurrentVersion;
+    public int DeviceFingerprintVersion { get; init; } = ZentadorDeviceFingerprint.CurrentVersion;
     public DeviceFingerprintSnapshot? DeviceFingerprint { get; init; }
     public required DateTimeOffset IssuedAtUtc { get; init; }
     public required DateTimeOffset LeaseExpiresAtUtc { get; init; }
@@ -128,5 +128,5 @@ public sealed record ActivationFeatureClaim
 public static class CommercialLicenseRules
 {
     public static bool IsValid(LicenseEntitlementType type) =>
-        type is LicenseEntitlementType.Subscription or LicenseEntitlementType.Perpetual;
+        type is LicenseEntitlementType.FixedTerm or LicenseEntitlementType.Perpetual;
 }

@@ -93,6 +93,11 @@ public enum DesktopUpdateRequirement
     BlockUntilUpdated = 2
 }
 
+public static class ActivationTokenVersions
+{
+    public const int Current = 2;
+}
+
 public static class ZentadorDeviceFingerprint
 {
     /// <summary>
