@@ -18,8 +18,9 @@ internal static class Wire
     /// </summary>
     public static T Trip<T>(T value)
     {
-        var copy = Read<T>(Json(value));
-        Assert.Equal(Json(value), Json(copy));
+        var json = Json(value);
+        var copy = Read<T>(json);
+        Assert.Equal(json, Json(copy));
         return copy;
     }
 
