@@ -18,7 +18,7 @@ public sealed record ActivateLicenseRequest
         string AppVersion,
         string ProductCode,
         int ProductGeneration,
-        int DeviceFingerprintVersion = 4,
+        int DeviceFingerprintVersion = DeviceFingerprintSnapshot.MultiSignalVersion,
         DeviceFingerprintSnapshot? DeviceFingerprint = null,
         Guid? InstallationUid = null)
     {
@@ -50,7 +50,7 @@ public sealed record ActivateLicenseRequest
             appVersion,
             productCode,
             productGeneration,
-            deviceFingerprint?.Version ?? 4,
+            deviceFingerprint?.Version ?? DeviceFingerprintSnapshot.MultiSignalVersion,
             deviceFingerprint,
             installationUid)
     {
@@ -80,7 +80,7 @@ public sealed record ValidateLicenseRequest
         string ActivationToken,
         string DeviceHash,
         string? AppVersion,
-        int DeviceFingerprintVersion = 4,
+        int DeviceFingerprintVersion = DeviceFingerprintSnapshot.MultiSignalVersion,
         DeviceFingerprintSnapshot? DeviceFingerprint = null,
         Guid? InstallationUid = null)
     {
@@ -106,7 +106,7 @@ public sealed record ValidateLicenseRequest
             activationToken,
             deviceHash,
             appVersion,
-            deviceFingerprint?.Version ?? 4,
+            deviceFingerprint?.Version ?? DeviceFingerprintSnapshot.MultiSignalVersion,
             deviceFingerprint,
             installationUid)
     {
@@ -126,7 +126,7 @@ public sealed record DeactivateLicenseRequest
     public DeactivateLicenseRequest(
         string ActivationToken,
         string DeviceHash,
-        int DeviceFingerprintVersion = 4,
+        int DeviceFingerprintVersion = DeviceFingerprintSnapshot.MultiSignalVersion,
         DeviceFingerprintSnapshot? DeviceFingerprint = null,
         Guid? InstallationUid = null)
     {
@@ -149,7 +149,7 @@ public sealed record DeactivateLicenseRequest
         : this(
             activationToken,
             deviceHash,
-            deviceFingerprint?.Version ?? 4,
+            deviceFingerprint?.Version ?? DeviceFingerprintSnapshot.MultiSignalVersion,
             deviceFingerprint,
             installationUid)
     {
@@ -195,6 +195,6 @@ public sealed record RequestLicenseRecoveryRequest(
     string LicenseKey,
     string DeviceHash,
     string AppVersion,
-    int DeviceFingerprintVersion = 4,
+    int DeviceFingerprintVersion = DeviceFingerprintSnapshot.MultiSignalVersion,
     DeviceFingerprintSnapshot? DeviceFingerprint = null,
     Guid? InstallationUid = null);

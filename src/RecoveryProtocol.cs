@@ -18,7 +18,7 @@ public sealed record ConfirmLicenseRecoveryRequest(
     Guid ChallengeId,
     string Code,
     string DeviceHash,
-    int DeviceFingerprintVersion = 4,
+    int DeviceFingerprintVersion = DeviceFingerprintSnapshot.MultiSignalVersion,
     DeviceFingerprintSnapshot? DeviceFingerprint = null,
     Guid? InstallationUid = null);
 

@@ -14,7 +14,7 @@ public sealed record StartTrialRequest
         string AppVersion,
         string ProductCode,
         int ProductGeneration,
-        int DeviceFingerprintVersion = 4,
+        int DeviceFingerprintVersion = DeviceFingerprintSnapshot.MultiSignalVersion,
         DeviceFingerprintSnapshot? DeviceFingerprint = null,
         Guid? InstallationUid = null)
     {
@@ -43,7 +43,7 @@ public sealed record StartTrialRequest
             appVersion,
             productCode,
             productGeneration,
-            deviceFingerprint?.Version ?? 4,
+            deviceFingerprint?.Version ?? DeviceFingerprintSnapshot.MultiSignalVersion,
             deviceFingerprint,
             installationUid)
     {
